@@ -1232,8 +1232,7 @@ namespace OpenCvSharp
                     repaint = true;
                     handled = true;
                 }
-                // A region move continues until another press clears _isInRegion. No check of the
-                // button state is made here.
+                // A region move lasts from a press inside the polygon until the release.
                 if (this._isInRegion && !handled)
                 {
                     double dx = imgX - this._dragPos.X;
@@ -1275,6 +1274,7 @@ namespace OpenCvSharp
                 // This is cleared on every release, so the next move in building mode only updates
                 // the preview.
                 _PressLeftButton = false;//鼠标左键抬起状态
+                _isInRegion = false;
             }
             /// <summary>
             /// 鼠标指针实体状态
