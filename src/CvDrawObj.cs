@@ -870,7 +870,6 @@ namespace OpenCvSharp
             /// mouse adds points.
             /// </summary>
             public bool _PressLeftButton;//鼠标左键按下状态变量 
-            private CvPoint _previewPoint;//绘制预览点变量
             /// <summary>
             /// Raised with a text message to report a finished edit, a cancelled draw, a selection
             /// or a double-click.
@@ -1123,7 +1122,7 @@ namespace OpenCvSharp
                     if (_isBuildingPoints)
                     {
                         //将这一点放到预览点的位置
-                        _previewPoint = new CvPoint(imgX, imgY);
+                        _drawPoint = new CvPoint(imgX, imgY);
                         repaint = true;
                         return;
                     }
@@ -1210,6 +1209,7 @@ namespace OpenCvSharp
                         _drawPoint = new CvPoint(imgX, imgY); //鼠标就紧跟在一个固定点之后的预览点移动
                     }
                     System.Windows.Forms.Cursor.Current = Cursors.Cross;
+                    repaint = true;
                 }
                 else if (IsDraggingVertex(imgX, imgY) && !_PressLeftButton)
                 {
@@ -1251,7 +1251,8 @@ namespace OpenCvSharp
                 if (!_isBuildingPoints && !_isDraggingVertex)
                 {
                     CvPoint point = new CvPoint(imgX, imgY);
-                    if (IsPointInPolygon(point, _polygonPoints)) this._isLight = true; else this._isLight = false;
+                    bool light = IsPointInPolygon(point, _polygonPoints);
+                    if (light != this._isLight) { this._isLight = light; repaint = true; }
                 }
             }
             //对不同始终状态下鼠标按键松开的解释

@@ -163,6 +163,23 @@ namespace CvDrawObjTests
             Assert.Equal(new CvPoint(15, 10), polygon.cvPoints[0]);
         }
 
+        [Fact]
+        public void PolygonAsksForRepaintWhenPreviewOrHighlightChanges()
+        {
+            CvDrawPolygon drawing = new CvDrawPolygon(Color.Red);
+            bool repaint = false, handled = false;
+            drawing.OnMouseMove(10, 10, 10, 10, ref repaint, ref handled);
+            Assert.True(repaint);
+
+            CvDrawPolygon polygon = Triangle().Polygon;
+            repaint = false;
+            polygon.OnMouseMove(40, 20, 40, 20, ref repaint, ref handled);
+            Assert.True(repaint);
+            repaint = false;
+            polygon.OnMouseMove(41, 20, 41, 20, ref repaint, ref handled);
+            Assert.False(repaint);
+        }
+
         [X64Fact]
         public void ImageMatrixMapsControlDragToImageDistance()
         {
