@@ -88,9 +88,10 @@ namespace CvDrawObjTests
         [Fact]
         public void RingEdgeChangesRingWidth()
         {
-            CvDrawRing ring = new CvDrawRing(new CvCircle(new CvPoint(100, 100), 50), 20);
+            CvDrawRing ring = new CvDrawRing(new CvCircle(new CvPoint(100, 100), 50), 20) { SweepAngle = 180 };
 
-            Drag(ring, 160, 100, 170, 100);
+            // The inner edge at the start angle goes in to 30; the outer one was at 60.
+            Drag(ring, 140, 100, 130, 100);
             Assert.Equal(30, ring.RingWidth, 6);
             Assert.Equal(50, ring.Circle.Radius);
         }
