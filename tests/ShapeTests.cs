@@ -40,9 +40,9 @@ namespace CvDrawObjTests
             shape.OnMouseUp(x, y, x, y, ref repaint, ref handled);
         }
 
-        static CvPolygonLog Triangle()
+        static CvDrawPolygon Triangle()
         {
-            return new CvPolygonLog(new CvDrawPolygon(new List<CvPoint> { new CvPoint(10, 10), new CvPoint(50, 10), new CvPoint(50, 50) }));
+            return new CvDrawPolygon(new List<CvPoint> { new CvPoint(10, 10), new CvPoint(50, 10), new CvPoint(50, 50) });
         }
 
         class CvPolygonLog
@@ -151,7 +151,7 @@ namespace CvDrawObjTests
         [Fact]
         public void PolygonRegionMoveEndsOnRelease()
         {
-            CvDrawPolygon polygon = Triangle().Polygon;
+            CvDrawPolygon polygon = Triangle();
             bool repaint = false, handled = false;
 
             polygon.OnMouseDown(30, 20, 30, 20, MouseButtons.Left, ref repaint, ref handled);
@@ -172,7 +172,7 @@ namespace CvDrawObjTests
             drawing.OnMouseMove(10, 10, 10, 10, ref repaint, ref handled);
             Assert.True(repaint);
 
-            CvDrawPolygon polygon = Triangle().Polygon;
+            CvDrawPolygon polygon = Triangle();
             repaint = false;
             polygon.OnMouseMove(40, 20, 40, 20, ref repaint, ref handled);
             Assert.True(repaint);
