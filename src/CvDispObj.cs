@@ -200,12 +200,10 @@ namespace OpenCvSharp
         }
 
         /// <summary>
-        /// Draws the arc in steps of at most 5 degrees, so that any matrix maps it. A sweep of 0
-        /// stands for the whole circle, as SweepAngle stores 360 as 0.
+        /// Draws the arc in steps of at most 5 degrees, so that any matrix maps it.
         /// </summary>
-        private static void DrawArc(Graphics g, Pen pen, Mat matrix, CvPoint center, double radius, double startAngle, double sweepAngle)
+        private static void DrawArc(Graphics g, Pen pen, Mat matrix, CvPoint center, double radius, double startAngle, double sweep)
         {
-            double sweep = sweepAngle == 0 ? 360 : sweepAngle;
             int steps = Math.Max(1, (int)Math.Ceiling(Math.Abs(sweep) / 5));
             CvPoint[] points = new CvPoint[steps + 1];
             for (int i = 0; i <= steps; i++)

@@ -289,11 +289,11 @@ namespace OpenCvSharp
                     if (_sweepAngle != value)
                     {
                         // Only positive sweeps are stored, reduced modulo 360, so 450 becomes 90
-                        // and 360 becomes 0. A sweep of zero or less leaves the stored value as it
-                        // was, yet PropertyChanged is still raised.
+                        // and 360, the full circle, stays 360. A sweep of zero or less leaves the
+                        // stored value as it was, yet PropertyChanged is still raised.
                         if (value > 0)
                         {
-                            _sweepAngle = value % 360;
+                            _sweepAngle = value % 360 == 0 ? 360 : value % 360;
                         }
                         OnPropertyChanged("SweepAngle");
                     }
@@ -492,9 +492,9 @@ namespace OpenCvSharp
                 }
                 set
                 {
-                    // The ring needs Radius > RingWidth, which is stricter than RingWidth < 2 *
-                    // Radius. Circles that break this are ignored without notice.
-                    if (value.Radius > RingWidth)
+                    // The ring needs RingWidth < 2 * Radius, as the RingWidth setter does, so the
+                    // inner edge stays above zero. Circles that break this are ignored without notice.
+                    if (value.Radius * 2 > RingWidth)
                         base.Circle = value;
                 }
             }
@@ -566,18 +566,23 @@ namespace OpenCvSharp
                         break;
                     case 1://移动内圆
                     case 3:
-                        // Moving one edge keeps the other edge in place. Only the width changes,
-                        // and the middle radius stays the same. A drag that crosses the other edge
-                        // is ignored.
+                        // Moving one edge keeps the other edge in place: the width and the middle
+                        // radius both change. A drag that crosses the other edge is ignored.
                         radius = distance;
                         if (radius < radius2)
+                        {
                             RingWidth = radius2 - radius;
+                            circle.Radius = (radius + radius2) / 2;
+                        }
                         break;
                     case 2://移动外圆
                     case 4:
                         radius2 = distance;
                         if (radius < radius2)
+                        {
                             RingWidth = radius2 - radius;
+                            circle.Radius = (radius + radius2) / 2;
+                        }
                         break;
                     case 5: // 拖动半径
                         circle.Radius = distance;
@@ -602,8 +607,8 @@ namespace OpenCvSharp
                         break;
                 }
 
-                // An unchanged copy is ignored by the setter. For cases 5 and 6, the new radius
-                // must still exceed RingWidth.
+                // An unchanged copy is ignored by the setter. For cases 1 to 6, the new radius
+                // must still exceed half of RingWidth.
                 Circle = circle;
                 repaint = true;
                 handled = true;

@@ -90,10 +90,18 @@ namespace CvDrawObjTests
         {
             CvDrawRing ring = new CvDrawRing(new CvCircle(new CvPoint(100, 100), 50), 20) { SweepAngle = 180 };
 
-            // The inner edge at the start angle goes in to 30; the outer one was at 60.
+            // The inner edge at the start angle goes in to 30, then to 15; the outer one stays at 60.
             Drag(ring, 140, 100, 130, 100);
             Assert.Equal(30, ring.RingWidth, 6);
-            Assert.Equal(50, ring.Circle.Radius);
+            Assert.Equal(45, ring.Circle.Radius, 6);
+            Drag(ring, 130, 100, 115, 100);
+            Assert.Equal(45, ring.RingWidth, 6);
+            Assert.Equal(37.5, ring.Circle.Radius, 6);
+
+            // The outer edge goes out to 70; the inner one stays at 15.
+            Drag(ring, 160, 100, 170, 100);
+            Assert.Equal(55, ring.RingWidth, 6);
+            Assert.Equal(42.5, ring.Circle.Radius, 6);
         }
 
         [Fact]
@@ -227,9 +235,9 @@ namespace CvDrawObjTests
             circle.SweepAngle = 450;
             Assert.Equal(90, circle.SweepAngle);
             circle.SweepAngle = 360;
-            Assert.Equal(0, circle.SweepAngle);
+            Assert.Equal(360, circle.SweepAngle);
             circle.SweepAngle = -10;
-            Assert.Equal(0, circle.SweepAngle);
+            Assert.Equal(360, circle.SweepAngle);
             Assert.Equal(6, changed.Count);
         }
 
@@ -245,8 +253,10 @@ namespace CvDrawObjTests
             Assert.Equal(4, ring.RingWidth);
             ring.RingWidth = 12;
             Assert.Equal(12, ring.RingWidth);
-            ring.Circle = new CvCircle(new CvPoint(0, 0), 12);
+            ring.Circle = new CvCircle(new CvPoint(0, 0), 6);
             Assert.Equal(10, ring.Circle.Radius);
+            ring.Circle = new CvCircle(new CvPoint(5, 5), 10);
+            Assert.Equal(new CvPoint(5, 5), ring.Circle.Center);
 
             CvDrawRect rect = new CvDrawRect(new CvRect(0, 0, 10, 10));
             rect.Rect = new CvRect(0, 0, 0, 10);
