@@ -855,7 +855,7 @@ namespace OpenCvSharp
             /// <summary>
             /// Outline colour for this polygon. ChangeColor changes it and DrawColor reads it.
             /// </summary>
-            private Color _Linebrush = Color.Red;
+            private Color _lineColor = Color.Red;
             private List<CvPoint> _polygonPoints;
             private bool _isBuildingPoints;
             private bool _isDraggingVertex;
@@ -927,7 +927,7 @@ namespace OpenCvSharp
             }
             public Color DrawColor
             {
-                get { return _Linebrush; }
+                get { return _lineColor; }
             }
 
             #endregion
@@ -943,7 +943,7 @@ namespace OpenCvSharp
                 _isDisp = true;
                 StartBuildingPoints();
                 iD = ID;
-                this._Linebrush = brush;
+                this._lineColor = brush;
             }
             //构造函数2：输入参数的形式来确定多边形的坐标点
             public CvDrawPolygon(List<CvPoint> cvPoints)
@@ -960,7 +960,7 @@ namespace OpenCvSharp
             //更改颜色
             public void ChangeColor(Color color)
             {
-                this._Linebrush = color;
+                this._lineColor = color;
             }
             //设置是否显示
             public void Set_disp(bool _disp)
@@ -1021,7 +1021,7 @@ namespace OpenCvSharp
                 //不是编辑状态,绘制已构成多边形区域
                 if (_polygonPoints.Count >= 3 && !_isBuildingPoints && this._isDisp)
                 {
-                    CvPoint[] polygonPoints = DrawPolygonCore(g, _Linebrush, imageMatrix, _polygonPoints, Brushes.Cyan, this._isLight);
+                    CvPoint[] polygonPoints = DrawPolygonCore(g, _lineColor, imageMatrix, _polygonPoints, Brushes.Cyan, this._isLight);
                     // The selection box is drawn only when an image matrix exists, since its
                     // corners are mapped through it.
                     if (this._isSelect && imageMatrix != null)
@@ -1058,7 +1058,7 @@ namespace OpenCvSharp
                         // The preview point closes the outline, so the user sees where the next
                         // edge would go.
                         list.Add(_drawPoint);
-                        CvPoint[] polygonPointsWithPreview = DrawPolygonCore(g, _Linebrush, imageMatrix, list, Brushes.Red, false);
+                        CvPoint[] polygonPointsWithPreview = DrawPolygonCore(g, _lineColor, imageMatrix, list, Brushes.Red, false);
                     }
                     else
                     {
@@ -1175,7 +1175,7 @@ namespace OpenCvSharp
             /// <summary>
             /// 判断点击位置是否在顶点
             /// </summary> 
-            private bool IsDraggingVertex(double imgX, double imgY)
+            private bool IsOverVertex(double imgX, double imgY)
             {
                 for (int i = 0; i < this._polygonPoints.Count; i++)
                 {
@@ -1188,7 +1188,7 @@ namespace OpenCvSharp
             /// <summary>
             /// 判断点击位置是否在区域 
             /// </summary> 
-            private bool IsDraggingRegion(double imgX, double imgY)
+            private bool IsOverRegion(double imgX, double imgY)
             {
                 CvPoint point = new CvPoint(imgX, imgY);
                 if (IsPointInPolygon(point, this._polygonPoints)) return true;
@@ -1216,11 +1216,11 @@ namespace OpenCvSharp
                     System.Windows.Forms.Cursor.Current = Cursors.Cross;
                     repaint = true;
                 }
-                else if (IsDraggingVertex(imgX, imgY) && !_PressLeftButton)
+                else if (IsOverVertex(imgX, imgY) && !_PressLeftButton)
                 {
                     System.Windows.Forms.Cursor.Current = Cursors.Hand;
                 }
-                else if (IsDraggingRegion(imgX, imgY) && !_PressLeftButton)
+                else if (IsOverRegion(imgX, imgY) && !_PressLeftButton)
                 {
                     System.Windows.Forms.Cursor.Current = Cursors.SizeAll;
                 }
