@@ -551,10 +551,9 @@ namespace OpenCvSharp
                     _dragPos.Y = imgY;
                 }
 
-                // With Radius 50 and RingWidth 20, radius is 40 (inner edge) and radius2 is 60
-                // (outer edge).
-                double radius= Circle.Radius - RingWidth / 2;
-                double radius2 = radius + RingWidth;
+                // With Radius 50 and RingWidth 20, innerRadius is 40 and outerRadius is 60.
+                double innerRadius = Circle.Radius - RingWidth / 2;
+                double outerRadius = innerRadius + RingWidth;
                 CvCircle circle = Circle;
 
                 switch (_dragIndex)
@@ -568,20 +567,20 @@ namespace OpenCvSharp
                     case 3:
                         // Moving one edge keeps the other edge in place: the width and the middle
                         // radius both change. A drag that crosses the other edge is ignored.
-                        radius = distance;
-                        if (radius < radius2)
+                        innerRadius = distance;
+                        if (innerRadius < outerRadius)
                         {
-                            RingWidth = radius2 - radius;
-                            circle.Radius = (radius + radius2) / 2;
+                            RingWidth = outerRadius - innerRadius;
+                            circle.Radius = (innerRadius + outerRadius) / 2;
                         }
                         break;
                     case 2://移动外圆
                     case 4:
-                        radius2 = distance;
-                        if (radius < radius2)
+                        outerRadius = distance;
+                        if (innerRadius < outerRadius)
                         {
-                            RingWidth = radius2 - radius;
-                            circle.Radius = (radius + radius2) / 2;
+                            RingWidth = outerRadius - innerRadius;
+                            circle.Radius = (innerRadius + outerRadius) / 2;
                         }
                         break;
                     case 5: // 拖动半径
@@ -773,8 +772,8 @@ namespace OpenCvSharp
 
                 double dx;
                 double dy;
-                double cx;
-                double cy;
+                double pointerX;
+                double pointerY;
 
                 if (IsControlCoordSystem)
                 {
@@ -784,8 +783,8 @@ namespace OpenCvSharp
                     _dragPos.X = ctlX;
                     _dragPos.Y = ctlY;
 
-                    cx = ctlX;
-                    cy = ctlY;
+                    pointerX = ctlX;
+                    pointerY = ctlY;
                 }
                 else
                 {
@@ -795,13 +794,13 @@ namespace OpenCvSharp
                     _dragPos.X = imgX;
                     _dragPos.Y = imgY;
 
-                    cx = imgX;
-                    cy = imgY;
+                    pointerX = imgX;
+                    pointerY = imgY;
                 }
 
                 // The size is measured against lines through these computed points of the current
                 // rectangle, before this move changes it.
-                CvPoint[] corners = CvOperator.CalcRotatedRectPoints(this.RotatedRect);
+                CvPoint[] rectPoints = CvOperator.CalcRotatedRectPoints(this.RotatedRect);
                 CvRotatedRect rect = this.RotatedRect;
 
                 switch (_dragIndex)
@@ -818,14 +817,14 @@ namespace OpenCvSharp
                         // 计算宽度和高度
                         rect.Size=
                         (CvSize)(new Size2d(
-                                2 * CvOperator.DistancePl(cx, cy, corners[5].X, corners[5].Y, corners[7].X, corners[7].Y),
-                                2 * CvOperator.DistancePl(cx, cy, corners[4].X, corners[4].Y, corners[6].X, corners[6].Y)));
+                                2 * CvOperator.DistancePl(pointerX, pointerY, rectPoints[5].X, rectPoints[5].Y, rectPoints[7].X, rectPoints[7].Y),
+                                2 * CvOperator.DistancePl(pointerX, pointerY, rectPoints[4].X, rectPoints[4].Y, rectPoints[6].X, rectPoints[6].Y)));
                         break;
                     case 5: // 拖动宽
                     case 7:
                         // 计算宽度
                         rect.Size = (CvSize)new Size2d(
-                            2 * CvOperator.DistancePl(cx, cy, corners[5].X, corners[5].Y, corners[7].X, corners[7].Y),
+                            2 * CvOperator.DistancePl(pointerX, pointerY, rectPoints[5].X, rectPoints[5].Y, rectPoints[7].X, rectPoints[7].Y),
                             this.RotatedRect.Height);
                         break;
                     case 6: // 拖动高
@@ -833,12 +832,12 @@ namespace OpenCvSharp
                         // 计算高度
                         rect.Size = (CvSize)new Size2d(
                             this.RotatedRect.Width,
-                            2 * CvOperator.DistancePl(cx, cy, corners[4].X, corners[4].Y, corners[6].X, corners[6].Y));
+                            2 * CvOperator.DistancePl(pointerX, pointerY, rectPoints[4].X, rectPoints[4].Y, rectPoints[6].X, rectPoints[6].Y));
                         break;
                     case 9: // 拖动角度
                         // The pointer's direction from the centre becomes the new angle, so the
                         // rectangle turns to face the pointer.
-                        rect.Angle = CvOperator.LineOrientation(rect.CenterX,rect.CenterY,  cx, cy);
+                        rect.Angle = CvOperator.LineOrientation(rect.CenterX,rect.CenterY,  pointerX, pointerY);
                         break;
                 }
 
