@@ -176,8 +176,8 @@ namespace OpenCvSharp
             return mapped;
         }
 
-        // 绘制多边形: returns the points in control coordinates
-        protected CvPoint[] DrawPolygonCore(Graphics g, Color color, Mat matrix, List<CvPoint> points, Brush vertexBrush, bool light)
+        // 绘制多边形
+        protected void DrawPolygonCore(Graphics g, Color color, Mat matrix, List<CvPoint> points, Brush vertexBrush, bool light)
         {
             CvPoint[] mapped = TransformPoints(matrix, points);
             PointF[] p = ToPointF(mapped);
@@ -196,7 +196,6 @@ namespace OpenCvSharp
             {
                 g.FillEllipse(vertexBrush, point.X - 2.5f, point.Y - 2.5f, 5, 5);
             }
-            return mapped;
         }
 
         /// <summary>

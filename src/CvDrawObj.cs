@@ -44,7 +44,7 @@ namespace OpenCvSharp
         protected bool IsCapture(double x1, double y1, double x2, double y2, out double distance)
         {
             distance = CvOperator.DistancePP(x1, y1, x2, y2);
-            return (CvOperator.DistancePP(x1, y1, x2, y2) <= 2);
+            return distance <= 2;
         }
 
         public virtual void OnMouseDown(double ctlX, double ctlY, double imgX, double imgY, MouseButtons button, ref bool repaint, ref bool handled)
@@ -815,22 +815,21 @@ namespace OpenCvSharp
                     case 3:
                     case 4:
                         // 计算宽度和高度
-                        rect.Size=
-                        (CvSize)(new Size2d(
+                        rect.Size = new CvSize(
                                 2 * CvOperator.DistancePl(pointerX, pointerY, rectPoints[5].X, rectPoints[5].Y, rectPoints[7].X, rectPoints[7].Y),
-                                2 * CvOperator.DistancePl(pointerX, pointerY, rectPoints[4].X, rectPoints[4].Y, rectPoints[6].X, rectPoints[6].Y)));
+                                2 * CvOperator.DistancePl(pointerX, pointerY, rectPoints[4].X, rectPoints[4].Y, rectPoints[6].X, rectPoints[6].Y));
                         break;
                     case 5: // 拖动宽
                     case 7:
                         // 计算宽度
-                        rect.Size = (CvSize)new Size2d(
+                        rect.Size = new CvSize(
                             2 * CvOperator.DistancePl(pointerX, pointerY, rectPoints[5].X, rectPoints[5].Y, rectPoints[7].X, rectPoints[7].Y),
                             this.RotatedRect.Height);
                         break;
                     case 6: // 拖动高
                     case 8:
                         // 计算高度
-                        rect.Size = (CvSize)new Size2d(
+                        rect.Size = new CvSize(
                             this.RotatedRect.Width,
                             2 * CvOperator.DistancePl(pointerX, pointerY, rectPoints[4].X, rectPoints[4].Y, rectPoints[6].X, rectPoints[6].Y));
                         break;
@@ -999,8 +998,7 @@ namespace OpenCvSharp
                 get
                 {
                     Rect rect = CalculateBoundingRect(_polygonPoints);
-                    _Rect rect1 = new _Rect() { X1 = rect.X, Y1 = rect.Y, X2 = rect.Width, Y2 = rect.Height };
-                    return rect1;
+                    return new _Rect() { X1 = rect.X, Y1 = rect.Y, X2 = rect.Width, Y2 = rect.Height };
                 }
             }
             public struct _Rect
@@ -1020,7 +1018,7 @@ namespace OpenCvSharp
                 //不是编辑状态,绘制已构成多边形区域
                 if (_polygonPoints.Count >= 3 && !_isBuildingPoints && this._isDisp)
                 {
-                    CvPoint[] polygonPoints = DrawPolygonCore(g, _lineColor, imageMatrix, _polygonPoints, Brushes.Cyan, this._isLight);
+                    DrawPolygonCore(g, _lineColor, imageMatrix, _polygonPoints, Brushes.Cyan, this._isLight);
                     // The selection box is drawn only when an image matrix exists, since its
                     // corners are mapped through it.
                     if (this._isSelect && imageMatrix != null)
@@ -1057,7 +1055,7 @@ namespace OpenCvSharp
                         // The preview point closes the outline, so the user sees where the next
                         // edge would go.
                         list.Add(_drawPoint);
-                        CvPoint[] polygonPointsWithPreview = DrawPolygonCore(g, _lineColor, imageMatrix, list, Brushes.Red, false);
+                        DrawPolygonCore(g, _lineColor, imageMatrix, list, Brushes.Red, false);
                     }
                     else
                     {
@@ -1398,8 +1396,7 @@ namespace OpenCvSharp
                 // The third and fourth arguments carry the exclusive right and bottom edges, not a
                 // size. For x values from 10 to 20 they give 10 and 21, and Box reads them as the
                 // corners.
-                Rect boundingRect = new Rect(minX, minY, maxX + 1, maxY + 1);
-                return boundingRect;
+                return new Rect(minX, minY, maxX + 1, maxY + 1);
             }
 
             #endregion

@@ -11,10 +11,5 @@ namespace OpenCvSharp
             Width = width;
             Height = height;
         }
-
-        public static explicit operator CvSize(Size2d size)
-        {
-            return new CvSize(size.Width, size.Height);
-        }
     }
 }
